@@ -655,7 +655,7 @@ namespace ClockWPF
             KeepLockedClockTransparent();
             // Restart at most once, only in normal mode, only after load, and only when the
             // setting differs from what the window was built with.
-            if (restarting || programMode != ProgramModes.Normal || !IsLoaded
+            if (restarting || programMode != ProgramMode.Clock || !IsLoaded
                 || Settings.WindowTransparent == AllowsTransparency) return;
             restarting = true;
             // BeginInvoke defers the restart until the current handler and save have finished.
@@ -664,7 +664,7 @@ namespace ClockWPF
 
         private void KeepLockedClockTransparent()
         {
-            if (programMode == ProgramModes.Normal && Settings.IsLocked && !Settings.WindowTransparent)
+            if (programMode == ProgramMode.Clock && Settings.IsLocked && !Settings.WindowTransparent)
                 Settings.WindowTransparent = true;
         }
 
@@ -673,7 +673,7 @@ namespace ClockWPF
             WindowMarginsSP.Orientation = Settings.OneLine ? Orientation.Horizontal : Orientation.Vertical;
             foreach (Viewbox line in new[] { Line1Viewbox, Line2Viewbox, Line3Viewbox, Line4Viewbox, Line5Viewbox })
                 (line.Width, line.Height) =
-                    Settings.OneLine ? (double.NaN, 1000) : (1000, double.NaN);
+                    Settings.OneLine ? (double.NaN, 1000d) : (1000d, double.NaN);
         }
 
         /// <summary>

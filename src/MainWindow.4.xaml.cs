@@ -26,7 +26,7 @@ using Screen = System.Windows.Forms.Screen;
 
 namespace ClockWPF
 {
-	public partial class MainWindow : Window, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
+	public partial class MainWindow : Window
 	{
 		#region Other
 
@@ -427,7 +427,7 @@ namespace ClockWPF
 		void Save_Placements_FollowScreens(bool atStart)
 		{
 			// Only the normal program mode keeps placements.
-			if (programMode != ProgramMode.Normal)
+			if (programMode != ProgramMode.Clock)
 				return;
 			var defaultHeight = Settings.HeightDefault;
 			var defaultWidth = Settings.WidthDefault;
@@ -471,7 +471,7 @@ namespace ClockWPF
 			// Placement is not applied while custom settings load.
 			if (CustomSettingsAreLoading)
 				return;
-			if (programMode == ProgramMode.Normal)
+			if (programMode == ProgramMode.Clock)
 			{
 				// Handlers are detached so the intermediate sizes and positions set below are not
 				// saved over the stored ones.
@@ -625,7 +625,7 @@ namespace ClockWPF
 			// Minimized leaves the UI as it was.
 			if (!fullScreen && WindowState != WindowState.Normal)
 				return;
-			if (programMode == ProgramMode.Normal)
+			if (programMode == ProgramMode.Clock)
 				MainWindowDockPanel.Margin = fullScreen ? ScreenOverhang() : new Thickness(0);
 			var text = fullScreen ? "ì" : "í";
 			FullScreenTB.Text = text;
@@ -715,7 +715,7 @@ namespace ClockWPF
 		// The window is positioned in monitor coordinates - when those change, it follows the main monitor.
 		void WatchDisplayChanges(bool enable)
 		{
-			if (programMode != ProgramMode.Normal)
+			if (programMode != ProgramMode.Clock)
 				return;
 			if (enable)
 			{

@@ -15,7 +15,7 @@ using System.Windows.Shapes;
 using System.Windows.Forms;
 using Microsoft.Web.WebView2.Core;
 
-using static ClockWPF.Media;
+using static ClockWPF.ClockMedia;
 using Application = System.Windows.Application;
 using Brushes = System.Windows.Media.Brushes;
 using ContextMenu = System.Windows.Forms.ContextMenu;
