@@ -221,6 +221,7 @@ namespace ClockWPF
                     LineStack(group.Key).Children.Add(field);
 
                     Border button = Named(new Border { Child = new Viewbox { Child = new TextBlock() } }, fields[i]);
+                    button.MouseDown += TimeField_MouseDown;
                     if (i == 0) button.CornerRadius = new CornerRadius(10, 0, 0, 10);
                     // A line with a single field ends up rounded on the right only, since this
                     // overwrites the left rounding.

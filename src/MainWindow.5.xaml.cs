@@ -357,6 +357,7 @@ namespace ClockWPF
         // Hooks the window and its elements up to their event handlers.
         private void InitializeComponent()
         {
+            ComposeView();
             #region Window
             Closing += Window_Closing;
             Closed += Window_Closed;
