@@ -17,7 +17,7 @@ namespace ClockWPF
 		/// <summary>
 		/// The sound and video file endings that the file dialogs offer and the player page plays.
 		/// </summary>
-		internal static readonly string[] Extensions = { ".mp3", ".wav", ".m4a", ".aac", ".ogg", ".opus", ".flac", ".mp4", ".m4v", ".webm", ".ogv" };
+		internal static readonly string[] Extensions = { ".mp3", ".wav", ".m4a", ".aac", ".ogg", ".opus", ".flac", ".mp4", ".m4v", ".webm" };
 
 		// The address that PlayerView.Update loads, and the host that PlayerView.Map maps a file's folder to.
 		const string PlayerPage = "https://com.prilevik.clock/player.html";

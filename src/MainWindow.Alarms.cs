@@ -88,6 +88,10 @@ namespace ClockWPF
 				string time = left.ToString(@"hh\:mm\:ss");
 				string days = left.Days + " " + time;
 				int format = FindLastDigit(field);
+				// A timer shows while its alarm has a timer type and a week day; a change of the
+				// alarm's settings reaches the clock only through here.
+				SetVisible(Field(lineField).Digit, FieldShows(lineField));
+				SetVisible(Field(lineField).Pattern, PatternShows(lineField));
 				ShowFieldText(lineField, format == 1 ? " A" + alarm + " " + days + " "
 					: format == 2 ? "A" + alarm + " " + days
 					: left.Days > 0 ? days : time);
@@ -262,6 +266,13 @@ namespace ClockWPF
 			SetVisible(AlarmTimerOnText, alarm == 3);
 			SetVisible(AlarmTimerOnPress, alarm == 3);
 			SetVisible(AlarmTimerOnNote, alarm != 3);
+			// Ctrl, ButtonNavigate and the slider change the ringing alarm's settings, which reach
+			// the buttons window only through here.
+			if (alarmIsPlaying > 0)
+			{
+				Load_Alarm_Results_AlarmNavigate();
+				Load_Alarm_Results();
+			}
 		}
 
 		/// <summary>

@@ -138,6 +138,8 @@ namespace ClockWPF
 			hideTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(3) };
 			hideTimer.Tick += (s, e) =>
 			{
+				// The pointer area gets no MouseMove over the buttons, so they stay while the pointer is on them.
+				if (ButtonsGrid.IsMouseOver) { return; }
 				hideTimer.Stop();
 				SetVisible(ButtonsGrid, false);
 				SetVisible(MainBorderRectangle, false);
@@ -157,7 +159,8 @@ namespace ClockWPF
 		private void Show_Border_and_Buttons(bool buttons, bool border = false)
 		{
 			hideTimer.Stop();
-			if (Settings.IsLocked)
+			// The screen saver and its preview show neither.
+			if (Settings.IsLocked || programMode != ProgramMode.Clock)
 			{
 				SetVisible(ButtonsGrid, false);
 				SetVisible(MainBorderRectangle, false);
@@ -201,12 +204,15 @@ namespace ClockWPF
 		private void MainWindow_MainPointerRectangle_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
 		{
 			rightDragStart = e.GetPosition(this);
+			// Captured, so the button's release reaches the pointer area over the buttons or off the window too.
+			MainPointerRectangle.CaptureMouse();
 		}
 
 		private void MainWindow_MainPointerRectangle_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
 		{
 			if (rightDragStart is Point start) { Alarm3TimerControl_Move(e.GetPosition(this) - start); }
 			rightDragStart = null;
+			MainPointerRectangle.ReleaseMouseCapture();
 		}
 
 		private void MainWindow_MainPointerRectangle_ManipulationCompleted(object sender, ManipulationCompletedEventArgs e)

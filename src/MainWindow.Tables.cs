@@ -116,8 +116,23 @@ namespace ClockWPF
 
 		internal static readonly string[] FilePathSettings = { "WindowImage", "Alarm1File", "Alarm2File", "Alarm3File" };
 
-		// Making an XmlSerializer generates code, so the writer is made once, when first used.
-		internal static readonly Lazy<XmlSerializer> SettingsWriter = new Lazy<XmlSerializer>(() => new XmlSerializer(typeof(AppSettings)));
+		/// <summary>
+		/// Writes every value, defaults too, so that a settings file carries each setting of its
+		/// groups: XmlSerializer leaves out a value equal to its DefaultValue, so the attribute is
+		/// overridden away. A serializer with overrides generates code on each make, so it is made once.
+		/// </summary>
+		internal static readonly Lazy<XmlSerializer> SettingsWriter = new Lazy<XmlSerializer>(() =>
+		{
+			var overrides = new XmlAttributeOverrides();
+			foreach (var member in typeof(AppSettings).GetMembers().Where(x => x.IsDefined(typeof(System.ComponentModel.DefaultValueAttribute), false)))
+			{
+				// The element name of each field stays as AppSettings gives it.
+				var attributes = new XmlAttributes();
+				foreach (XmlElementAttribute element in member.GetCustomAttributes(typeof(XmlElementAttribute), false)) attributes.XmlElements.Add(element);
+				overrides.Add(typeof(AppSettings), member.Name, attributes);
+			}
+			return new XmlSerializer(typeof(AppSettings), overrides);
+		});
 
 		/// <summary>
 		/// The most that two opposite sides of the window padding take together, in percent.

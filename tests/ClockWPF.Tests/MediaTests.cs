@@ -27,7 +27,8 @@ namespace ClockWPF.Tests
 			typeof(UiNode).Assembly.GetManifestResourceStream("runtimes\\win-" + architecture + "\\native\\WebView2Loader.dll").CopyTo(embedded);
 			string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Contoso", "Clock", "WebView2Loader",
 				typeof(CoreWebView2Environment).Assembly.GetName().Version.ToString(), architecture, "WebView2Loader.dll");
-			File.Delete(file);
+			// On Windows, File.Delete throws when the folder is missing too (a first run).
+			if (File.Exists(file)) File.Delete(file);
 			WebView2Loader.UseOwn();
 			Assert.Equal(embedded.ToArray(), File.ReadAllBytes(file));
 		}
