@@ -44,7 +44,10 @@ namespace ClockWPF
 			Background = ColorTransparent0;
 			Foreground = ColorWhite;
 			FontFamily = (FontFamily)FindResource("Rubik_Regular");
-			Content = Add(MainWindowDockPanel, PanelSettings, MainGrid);
+			Add(MainWindowDockPanel, PanelSettings, MainGrid);
+			// The preview hosts the panel in its own HwndSource (MainWindow(IntPtr)), and a visual
+			// has one parent only.
+			if (programMode != ProgramMode.Preview) Content = MainWindowDockPanel;
 			// Load_All_Settings_and_Results shows it once every setting is applied.
 			MainWindowDockPanel.Visibility = Visibility.Hidden;
 			DockPanel.SetDock(PanelSettings, Dock.Bottom);
