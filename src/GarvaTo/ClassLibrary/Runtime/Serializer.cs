@@ -1,3 +1,4 @@
+// A replacement for the maker's class library, which is not to be had here: only the members that the clock calls.
 using System.IO;
 using System.Runtime.Serialization.Json;
 using System.Text;
