@@ -35,6 +35,9 @@ namespace ClockWPF
 			view.Failed += (s, e) => Failed?.Invoke(this, e);
 			view.Drawn += (s, e) => Drawn?.Invoke(this, e);
 			Content = view;
+			// A click through a locked clock would raise this window over the clock; the clock takes the
+			// activation back, and its Activated puts this window behind it again.
+			Activated += (s, e) => { if (clock.WindowState != WindowState.Minimized) clock.Activate(); };
 			clock.LocationChanged += Clock_Moved;
 			clock.SizeChanged += Clock_Moved;
 			clock.MainBackground.SizeChanged += Clock_Moved;
