@@ -43,6 +43,10 @@ namespace ClockWPF
 			Load_Results_TimeFields(now);
 			Load_Results_TimerFields(now);
 			RingAlarms(now);
+			if (alarmIsPlaying > 0)
+			{
+				Load_Alarm_Results();
+			}
 			if (Settings.MediaPlaybackLimited && mediaIsPlaying > 0 && mediaPlayed.Elapsed >= TimeSpan.FromMinutes(10))
 			{
 				Media_Stop();
@@ -276,11 +280,12 @@ namespace ClockWPF
 		}
 
 		/// <summary>
-		/// The ringing alarm in the buttons window: the snooze button's snooze time (the window
-		/// keeps its time now).
+		/// The ringing alarm in the buttons window: the snooze button's time now and snooze time,
+		/// kept current by the tick.
 		/// </summary>
 		private void Load_Alarm_Results()
 		{
+			buttonsWindow.NowTB.Text = ClockNow.ToString("HH:mm");
 			buttonsWindow.SnoozeTB.Text = "+" + SnoozeTime().ToString(@"hh\:mm\:ss");
 		}
 

@@ -18,11 +18,10 @@ namespace ClockWPF
 		#region Tables
 
 		/// <summary>
-		/// The 41 places of the clock, Line1F1 to Line5F41: 13 on lines 1 and 2, 5 on lines 3 to
-		/// 5. The first digit of a name is its line.
+		/// The 41 places of the clock, Line1F1 to Line5F41, as SettingsGroup's LAYOUT groups hold
+		/// them line by line. The first digit of a name is its line.
 		/// </summary>
-		internal static readonly string[] LineFields = Enumerable.Range(1, 41)
-			.Select(n => "Line" + (n <= 13 ? 1 : n <= 26 ? 2 : (n - 27) / 5 + 3) + "F" + n).ToArray();
+		internal static readonly string[] LineFields = SettingsGroup.Groups.Where(g => g.Tab == "LAYOUT").SelectMany(g => g.Names).ToArray();
 
 		/// <summary>
 		/// Every value a place can hold, keyed as it is stored: a group with one format is stored
