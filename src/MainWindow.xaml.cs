@@ -108,7 +108,6 @@ namespace ClockWPF
             previewSource.RootVisual = MainWindowDockPanel;
             Visibility = Visibility.Hidden;
             Load_All_Settings_and_Results();
-            Show();
         }
 
         internal void ShowRunningClock()
