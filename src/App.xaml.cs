@@ -62,6 +62,9 @@ namespace ClockWPF
 				Forms.Application.CompanyName + "-" + Forms.Application.ProductName + "-" + Environment.UserName, out bool createdNew);
 			if (!createdNew && SettingsManager.AppSettings.Items[0].SingleInstance && Environment.GetEnvironmentVariable(Restarted) == null)
 			{
+				// Windows lets only the process that the user just started take the foreground; it hands
+				// that on, so that the running clock can come to the front.
+				NativeMethods.AllowSetForegroundWindow(NativeMethods.ASFW_ANY);
 				showClock.Set();
 				Shutdown();
 				return;

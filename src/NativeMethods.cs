@@ -12,6 +12,8 @@ namespace ClockWPF
 		/// <summary>Extended window style that lets clicks pass through the window.</summary>
 		internal const int WS_EX_TRANSPARENT = 0x20;
 		internal const int SWP_NOACTIVATE = 0x10;
+		/// <summary>AllowSetForegroundWindow's process id for any process.</summary>
+		internal const int ASFW_ANY = -1;
 
 		/// <summary>Power setting of the display: on, off or dimmed (WM_POWERBROADCAST).</summary>
 		internal static readonly Guid GUID_CONSOLE_DISPLAY_STATE = new Guid("6FE69556-704A-47A0-8F24-C28D936FDA47");
@@ -52,6 +54,9 @@ namespace ClockWPF
 
 		[DllImport("user32.dll")]
 		internal static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int X, int Y, int cx, int cy, int uFlags);
+
+		[DllImport("user32.dll")]
+		internal static extern bool AllowSetForegroundWindow(int dwProcessId);
 
 		[DllImport("wininet.dll")]
 		internal static extern bool InternetGetConnectedState(out int lpdwFlags, int dwReserved);
