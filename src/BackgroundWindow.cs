@@ -8,7 +8,8 @@ namespace ClockWPF
 {
 	/// <summary>
 	/// Plays a background video, sound or web page in a quiet PlayerView, in a window kept just behind the
-	/// clock over the place of its MainBackground. It follows the clock's place, z-order and visibility.
+	/// clock over the place of its MainBackground. It follows the clock's place, z-order and visibility, and
+	/// goes while the clock lets clicks through, so that they reach the windows below.
 	/// </summary>
 	sealed class BackgroundWindow : Window
 	{
@@ -35,9 +36,6 @@ namespace ClockWPF
 			view.Failed += (s, e) => Failed?.Invoke(this, e);
 			view.Drawn += (s, e) => Drawn?.Invoke(this, e);
 			Content = view;
-			// A click through a locked clock would raise this window over the clock; the clock takes the
-			// activation back, and its Activated puts this window behind it again.
-			Activated += (s, e) => { if (clock.WindowState != WindowState.Minimized) clock.Activate(); };
 			clock.LocationChanged += Clock_Moved;
 			clock.SizeChanged += Clock_Moved;
 			clock.MainBackground.SizeChanged += Clock_Moved;
@@ -101,10 +99,11 @@ namespace ClockWPF
 			Clock_ShownChanged(sender, EventArgs.Empty);
 		}
 
-		void Follow()
+		internal void Follow()
 		{
-			// The background is seen only with the clock.
-			if (!clock.IsVisible || clock.WindowState == WindowState.Minimized || PresentationSource.FromVisual(clock.MainBackground) == null)
+			// The background is seen only with the clock, and not while the clock lets clicks through.
+			if (!clock.IsVisible || clock.WindowState == WindowState.Minimized || PresentationSource.FromVisual(clock.MainBackground) == null ||
+				(NativeMethods.GetWindowLong(new WindowInteropHelper(clock).Handle, NativeMethods.GWL_EXSTYLE) & NativeMethods.WS_EX_TRANSPARENT) != 0)
 			{
 				Hide();
 				return;

@@ -343,8 +343,9 @@ namespace ClockWPF
 		}
 
 		/// <summary>
-		/// A locked clock fades and lets clicks through while the pointer is over it; leaveTimer brings
-		/// it back when the pointer leaves, since a window that clicks go through gets no MouseLeave.
+		/// A locked clock fades and lets clicks through while the pointer is over it, and its background
+		/// window goes meanwhile; leaveTimer brings both back when the pointer leaves, since a window that
+		/// clicks go through gets no MouseLeave.
 		/// </summary>
 		private void SetTransparent(bool on)
 		{
@@ -352,6 +353,7 @@ namespace ClockWPF
 			var style = NativeMethods.GetWindowLong(hwnd, NativeMethods.GWL_EXSTYLE);
 			NativeMethods.SetWindowLong(hwnd, NativeMethods.GWL_EXSTYLE,
 				on ? style | NativeMethods.WS_EX_TRANSPARENT : style & ~NativeMethods.WS_EX_TRANSPARENT);
+			backgroundWindow?.Follow();
 			Opacity = on ? 0.2 : 1;
 			if (on) { leaveTimer.Start(); }
 			else { leaveTimer.Stop(); }
