@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Windows;
 using WinForms = System.Windows.Forms;
 
@@ -33,14 +32,6 @@ namespace ClockWPF
 			};
 			notifyIcon.Icon = System.Drawing.Icon.ExtractAssociatedIcon(WinForms.Application.ExecutablePath);
 			notifyIcon.ContextMenu = contextMenu;
-			// The menu opens by itself only on the right button; the left button opens it the same way.
-			notifyIcon.MouseUp += (s, e) =>
-			{
-				if (e.Button == WinForms.MouseButtons.Left)
-				{
-					typeof(WinForms.NotifyIcon).GetMethod("ShowContextMenu", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(notifyIcon, null);
-				}
-			};
 			notifyIcon.Visible = true;
 		}
 

@@ -12,7 +12,7 @@ using System.Windows.Shell;
 
 namespace ClockWPF
 {
-	// The window's view. MainWindow has no XAML (NOTES.md, decision 1): this puts the elements of
+	// The window's view. MainWindow has no XAML: this puts the elements of
 	// MainWindow.5 into the window's tree, names them and joins the buttons that nothing else hooks.
 	public partial class MainWindow : Window
 	{
@@ -38,7 +38,7 @@ namespace ClockWPF
 			var grayDark = (Style)FindResource("Border_GrayDark");
 
 			// The window: no title bar; a transparent background, so only the clock and the panel
-			// take the mouse (NOTES.md, decision 7). Window_Load_Transparency sets the chrome's glass.
+			// take the mouse. Window_Load_Transparency sets the chrome's glass.
 			WindowStyle = WindowStyle.None;
 			WindowChrome.SetWindowChrome(this, new WindowChrome { CaptionHeight = 0 });
 			Background = ColorTransparent0;

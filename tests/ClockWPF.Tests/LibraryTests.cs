@@ -1,6 +1,7 @@
 using GarvaTo.ClassLibrary.Configuration;
 using GarvaTo.ClassLibrary.Runtime;
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -14,6 +15,13 @@ namespace ClockWPF.Tests
 		{
 			public string Text;
 			public int Number;
+		}
+
+		public class Defaults
+		{
+			[DefaultValue(0.5)]
+			public float Opacity { get; set; }
+			public string Text { get; set; } = "kept";
 		}
 
 		static string TempFile(string name) => Path.Combine(Path.GetTempPath(), "ClockWPF.Tests-" + Guid.NewGuid() + "-" + name);
@@ -47,6 +55,17 @@ namespace ClockWPF.Tests
 			Assert.Null(Assert.Single(Data(file, 4).Load().Items).Text);
 			Assert.Single(Data(file + ".missing", 4).Load().Items);
 			File.Delete(file);
+		}
+
+		[Fact]
+		public void ResetPropertiesToDefaultConvertsEachDefaultToItsPropertysType()
+		{
+			// AppSettings' constructor rests on this method. Reflection would widen an int default
+			// to a double property by itself, but not narrow a double to a float.
+			var defaults = new Defaults { Opacity = 1 };
+			defaults.ResetPropertiesToDefault();
+			Assert.Equal(0.5f, defaults.Opacity);
+			Assert.Equal("kept", defaults.Text);
 		}
 
 		[Fact]
