@@ -643,7 +643,8 @@ namespace ClockWPF
 			// Before the window has a handle there is nothing to measure.
 			if (hwnd == IntPtr.Zero)
 				return new Thickness(0);
-			// Part of the window that lies outside its screen.
+			// Part of the window that lies outside its screen. GetWindowRect fills Width and Height
+			// with the window's right and bottom edges.
 			NativeMethods.GetWindowRect(hwnd, out var bounds);
 			var screen = Screen.FromHandle(hwnd).Bounds;
 			var overhang = PixelsToDips(new System.Drawing.Rectangle(

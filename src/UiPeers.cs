@@ -226,14 +226,23 @@ public sealed class PressAutomationPeer: FrameworkElementAutomationPeer, IInvoke
 		this.shown = text.ShowsValue ? this.Value : null;
 		// The background tells whether the element is on, the text what it shows.
 		Border border = owner as Border;
+		Action unwatch = null;
 		if (border != null && (text.Role == "CheckBox" || text.Role == "Choice")) {
 			DependencyPropertyDescriptor.FromProperty(Border.BackgroundProperty, typeof(Border)).AddValueChanged(owner, Changed);
+			unwatch += () => DependencyPropertyDescriptor.FromProperty(Border.BackgroundProperty, typeof(Border)).RemoveValueChanged(owner, Changed);
 		}
 		if (text.ShowsValue) {
 			// All text blocks inside are watched, named or not, because Shown may read either set.
 			foreach (TextBlock shows in owner is TextBlock ? new[] { (TextBlock)owner } : UiPeers.Texts(owner)) {
 				DependencyPropertyDescriptor.FromProperty(TextBlock.TextProperty, typeof(TextBlock)).AddValueChanged(shows, Changed);
+				unwatch += () => DependencyPropertyDescriptor.FromProperty(TextBlock.TextProperty, typeof(TextBlock)).RemoveValueChanged(shows, Changed);
 			}
+		}
+		// The descriptors keep each watched element and this peer in a static table until its
+		// listener is removed, so the listeners go when the window closes.
+		Window shownIn = Window.GetWindow(owner);
+		if (shownIn != null && unwatch != null) {
+			shownIn.Closed += delegate { unwatch(); };
 		}
 	}
 
