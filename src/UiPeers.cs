@@ -228,14 +228,16 @@ public sealed class PressAutomationPeer: FrameworkElementAutomationPeer, IInvoke
 		Border border = owner as Border;
 		Action unwatch = null;
 		if (border != null && (text.Role == "CheckBox" || text.Role == "Choice")) {
-			DependencyPropertyDescriptor.FromProperty(Border.BackgroundProperty, typeof(Border)).AddValueChanged(owner, Changed);
-			unwatch += () => DependencyPropertyDescriptor.FromProperty(Border.BackgroundProperty, typeof(Border)).RemoveValueChanged(owner, Changed);
+			DependencyPropertyDescriptor background = DependencyPropertyDescriptor.FromProperty(Border.BackgroundProperty, typeof(Border));
+			background.AddValueChanged(owner, Changed);
+			unwatch += () => background.RemoveValueChanged(owner, Changed);
 		}
 		if (text.ShowsValue) {
+			DependencyPropertyDescriptor textDescriptor = DependencyPropertyDescriptor.FromProperty(TextBlock.TextProperty, typeof(TextBlock));
 			// All text blocks inside are watched, named or not, because Shown may read either set.
 			foreach (TextBlock shows in owner is TextBlock ? new[] { (TextBlock)owner } : UiPeers.Texts(owner)) {
-				DependencyPropertyDescriptor.FromProperty(TextBlock.TextProperty, typeof(TextBlock)).AddValueChanged(shows, Changed);
-				unwatch += () => DependencyPropertyDescriptor.FromProperty(TextBlock.TextProperty, typeof(TextBlock)).RemoveValueChanged(shows, Changed);
+				textDescriptor.AddValueChanged(shows, Changed);
+				unwatch += () => textDescriptor.RemoveValueChanged(shows, Changed);
 			}
 		}
 		// The descriptors keep each watched element and this peer in a static table until its
