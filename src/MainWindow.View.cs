@@ -13,7 +13,7 @@ using System.Windows.Shell;
 namespace ClockWPF
 {
 	// The window's view. MainWindow has no XAML: this puts the elements of
-	// MainWindow.5 into the window's tree, names them and joins the buttons that nothing else hooks.
+	// MainWindow.Elements into the window's tree, names them and joins the buttons that nothing else hooks.
 	public partial class MainWindow : Window
 	{
 		/// <summary>The width of the settings panel: its help line and, at most, each row.</summary>
@@ -21,13 +21,13 @@ namespace ClockWPF
 
 		/// <summary>
 		/// Runs first in InitializeComponent, before any name is looked up. Each element of
-		/// MainWindow.5 gets its field's name in the window's name scope, as x:Name would give it.
+		/// MainWindow.Elements gets its field's name in the window's name scope, as x:Name would give it.
 		/// </summary>
 		private void ComposeView()
 		{
 			// Named registers in the window's name scope, which only XAML would make otherwise.
 			NameScope.SetNameScope(this, new NameScope());
-			// MainWindow.5's elements are MainWindow's internal fields of WPF's element types; the
+			// The elements of MainWindow.Elements are MainWindow's internal fields of WPF's element types; the
 			// media and buttons windows are windows of their own.
 			var elements = new List<DependencyObject>();
 			foreach (var field in typeof(MainWindow).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
