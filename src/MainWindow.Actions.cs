@@ -839,9 +839,7 @@ namespace ClockWPF
             {
                 // The current flags are passed in so unrelated change codes leave them as they
                 // are.
-                var potential = SessionChange(wParam.ToInt32(), sessionLocked, sessionDisconnected);
-                sessionLocked = potential.locked;
-                sessionDisconnected = potential.disconnected; // suspend wallpaper video while no session has the screen
+                (sessionLocked, sessionDisconnected) = SessionChange(wParam.ToInt32(), sessionLocked, sessionDisconnected); // suspend wallpaper video while no session has the screen
                 Background_Media_Update();
             }
             else if (msg == 0x0002) // WM_DESTROY

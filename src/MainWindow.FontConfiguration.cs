@@ -136,7 +136,7 @@ namespace ClockWPF
 			foreach (var field in LineFields)
 			{
 				var parts = Field(field);
-				parts.Item1.FontFamily = parts.Item2.FontFamily = results[FindFirstDigit(field) - 1];
+				parts.Pattern.FontFamily = parts.Digit.FontFamily = results[FindFirstDigit(field) - 1];
 			}
 		}
 

@@ -157,7 +157,7 @@ namespace ClockWPF
         {
             bool inLayout = PanelSettings.Visibility == Visibility.Visible && PanelLayout.Visibility == Visibility.Visible;
             foreach (string field in LineFields)
-                Field(field).Item2.Opacity = ((string)Settings[field]).StartsWith("SPACE")
+                Field(field).Digit.Opacity = ((string)Settings[field]).StartsWith("SPACE")
                                              ? (inLayout ? 0.20 : 0) : 1;
         }
 
@@ -201,8 +201,8 @@ namespace ClockWPF
         }
 
         internal string LineText(int line) => string.Concat(LineFields
-            .Where(n => FindFirstDigit(n) == line && Field(n).Item2.Visibility == Visibility.Visible)
-            .Select(n => TimeFields[(string)Settings[n]].Color == FieldColor.Space ? " " : Field(n).Item2.Text)).Trim();
+            .Where(n => FindFirstDigit(n) == line && Field(n).Digit.Visibility == Visibility.Visible)
+            .Select(n => TimeFields[(string)Settings[n]].Color == FieldColor.Space ? " " : Field(n).Digit.Text)).Trim();
 
         private void AddLineFields()
         {

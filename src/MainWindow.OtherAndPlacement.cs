@@ -37,12 +37,8 @@ namespace ClockWPF
 		private void Load_Other_Results_WindowMargins()
 		{
 			var m = Settings.WindowPadding;
-			var h = LinkedPadding(m.Left, m.Right);
-			var left = h.Item1;
-			var right = h.Item2;
-			var v = LinkedPadding(m.Top, m.Bottom);
-			var top = v.Item1;
-			var bottom = v.Item2;
+			var (left, right) = LinkedPadding(m.Left, m.Right);
+			var (top, bottom) = LinkedPadding(m.Top, m.Bottom);
 			// While settings are shown, the time box is sized from the clock's own saved
 			// placement, so the preview matches the clock window and not the larger settings
 			// window.
@@ -93,7 +89,7 @@ namespace ClockWPF
 		void Load_Other_Results_PatternVisibility()
 		{
 			foreach (var field in LineFields)
-				SetVisible(Field(field).Item1, PatternShows(field));
+				SetVisible(Field(field).Pattern, PatternShows(field));
 		}
 
 		void Load_Other_Settings_ValueButtons()
@@ -198,29 +194,21 @@ namespace ClockWPF
 					Settings.WindowVolume = v;
 					break;
 				case var _ when Settings.SelectedOtherField == WindowPaddingLButton.Name:
-					var l = LinkedPadding(v, p.Right);
-					p.Left = l.Item1;
-					p.Right = l.Item2;
+					(p.Left, p.Right) = LinkedPadding(v, p.Right);
 					Settings.WindowPadding = p;
 					break;
 				case var _ when Settings.SelectedOtherField == WindowPaddingTButton.Name:
-					var t = LinkedPadding(v, p.Bottom);
-					p.Top = t.Item1;
-					p.Bottom = t.Item2;
+					(p.Top, p.Bottom) = LinkedPadding(v, p.Bottom);
 					Settings.WindowPadding = p;
 					break;
 				case var _ when Settings.SelectedOtherField == WindowPaddingRButton.Name:
 					// The edited side always goes first to LinkedPadding, so right and bottom swap
 					// the argument order used for left and top.
-					var r = LinkedPadding(v, p.Left);
-					p.Right = r.Item1;
-					p.Left = r.Item2;
+					(p.Right, p.Left) = LinkedPadding(v, p.Left);
 					Settings.WindowPadding = p;
 					break;
 				case var _ when Settings.SelectedOtherField == WindowPaddingBButton.Name:
-					var b = LinkedPadding(v, p.Top);
-					p.Bottom = b.Item1;
-					p.Top = b.Item2;
+					(p.Bottom, p.Top) = LinkedPadding(v, p.Top);
 					Settings.WindowPadding = p;
 					break;
 			}

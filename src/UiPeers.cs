@@ -57,8 +57,8 @@ public static class UiPeers {
 	internal static void UseKeyboard(Window window) {
 		Style style = (Style)window.FindResource("FocusOutline");
 		foreach (var entry in UiText.Entries(window)) {
-			UiText.Text text = entry.Item2;
-			DependencyObject element = entry.Item3;
+			UiText.Text text = entry.Text;
+			DependencyObject element = entry.Element;
 			// The grip keeps its press peer but stays out of the tab order.
 			if (text.Role == "Grip") {
 				continue;

@@ -44,7 +44,7 @@ namespace ClockWPF
 			// description.
 			foreach (var item in clock.TrayMenu)
 			{
-				var text = UiText.Find("Tray", item.Item1);
+				var text = UiText.Find("Tray", item.key);
 				tray.Add(new UiNode { Name = text?.Name, Description = text?.Purpose, Role = "Button" });
 			}
 			root.Add(tray);
