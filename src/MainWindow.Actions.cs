@@ -355,11 +355,11 @@ namespace ClockWPF
             {
                 return;
             }
-            var o = alarmIsPlaying > 0 && (bool)Settings[AlarmChange("Alarm1Navigate", alarmIsPlaying)];
-            buttonsWindow.NavigateEnabledTB.Text = o ? "è" : "é"; // repeat , single
-            buttonsWindow.ButtonNavigate.Background = o ? ColorRed : ColorGray;
-            buttonsWindow.ButtonsStop.Visibility = o ? Visibility.Collapsed : Visibility.Visible;
-            buttonsWindow.ButtonsPointerRectangle.Fill = o ? ColorTransparent1 : ColorTransparent0;
+            var navigate = alarmIsPlaying > 0 && (bool)Settings[AlarmChange("Alarm1Navigate", alarmIsPlaying)];
+            buttonsWindow.NavigateEnabledTB.Text = navigate ? "è" : "é"; // repeat , single
+            buttonsWindow.ButtonNavigate.Background = navigate ? ColorRed : ColorGray;
+            buttonsWindow.ButtonsStop.Visibility = navigate ? Visibility.Collapsed : Visibility.Visible;
+            buttonsWindow.ButtonsPointerRectangle.Fill = navigate ? ColorTransparent1 : ColorTransparent0;
         }
         #endregion
 
@@ -794,14 +794,14 @@ namespace ClockWPF
             bool paused = sessionLocked && programMode != ProgramMode.ScreenSaver;
             // This is true when the clock is minimized, the display is off, the session is paused
             // or disconnected, or the window is cloaked.
-            bool video = (WindowState == WindowState.Minimized || displayOff) || paused || sessionDisconnected ||
+            bool hidden = (WindowState == WindowState.Minimized || displayOff) || paused || sessionDisconnected ||
                 NativeMethods.IsCloaked(new WindowInteropHelper(this).Handle);
             // Sound is allowed only when the window has a presentation source and
             // SingleOrPrimaryScreen holds. Otherwise the volume is 0.
             double volume = PresentationSource.FromVisual(this) != null && SingleOrPrimaryScreen()
                 ? Settings.WindowVolume / 100d : 0;
             // The background plays only while no alarm media is playing and the clock is visible.
-            bool play = mediaIsPlaying <= 0 && !video;
+            bool play = mediaIsPlaying <= 0 && !hidden;
             double opacity = Settings.WindowImageOpacity / 100d;
             backgroundWindow.Update(ClockMedia.PlayerMessage(backgroundSource, true, volume, play,
                 MainBackgroundImage.CornerRadius.TopLeft, Settings.ColorGroupBackground.Color, opacity, false), play ? volume : 0);

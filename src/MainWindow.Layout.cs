@@ -436,9 +436,9 @@ namespace ClockWPF
             {
                 string name = "MarginLine" + line;
                 StackPanel valueText = new StackPanel { Orientation = Orientation.Horizontal };
-                for (int margin = 0; margin < 4; margin++)
-                    valueText.Children.Add(PartText(name + "TLRB"[margin], margin, 30,
-                                                    new MouseButtonEventHandler(SaveOn_Margin_Settings_MarginValue_MouseDown)));
+                for (int side = 0; side < 4; side++)
+                    valueText.Children.Add(PartText(name + "TLRB"[side], side, 30,
+                                                    SaveOn_Margin_Settings_MarginValue_MouseDown));
                 Border row = LineRow(name + "Border", 410, HorizontalAlignment.Right,
                                      SettingsButton(name, 170, "LINE " + line + " MARGINS", SaveOn_Margin_or_Font_Settings_LineButton_MouseDown),
                                      new Border
@@ -476,12 +476,12 @@ namespace ClockWPF
         {
             for (int n = 1; n <= 5; n++)
             {
-                Thickness button = (Thickness)Settings[$"MarginLine{n}"];
+                Thickness margin = (Thickness)Settings[$"MarginLine{n}"];
                 StackPanel line = LineStack(n);
                 double h = line.ActualHeight, w = line.ActualWidth;
                 // Left and right scale with the line's width, top and bottom with its height.
-                line.Margin = new Thickness(ScaledMargin(w, button.Left, 200), ScaledMargin(h, button.Top, 200),
-                                            ScaledMargin(w, button.Right, 200), ScaledMargin(h, button.Bottom, 200));
+                line.Margin = new Thickness(ScaledMargin(w, margin.Left, 200), ScaledMargin(h, margin.Top, 200),
+                                            ScaledMargin(w, margin.Right, 200), ScaledMargin(h, margin.Bottom, 200));
             }
         }
 

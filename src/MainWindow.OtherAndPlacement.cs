@@ -73,14 +73,14 @@ namespace ClockWPF
 		{
 			for (var i = 1; i <= 5; i++)
 			{
-				var b = SettingsButton($"Pattern{i}TextEnabled", 60, "TEXT", SaveOn_InvertBoolValue_MouseDown);
-				b.Margin = new Thickness(0, 0, 5, 0);
-				var l = SettingsButton($"Pattern{i}SpaceEnabled", 80, "SPACES", SaveOn_InvertBoolValue_MouseDown);
-				l.Margin = new Thickness(5, 0, 0, 0);
+				var textButton = SettingsButton($"Pattern{i}TextEnabled", 60, "TEXT", SaveOn_InvertBoolValue_MouseDown);
+				textButton.Margin = new Thickness(0, 0, 5, 0);
+				var spacesButton = SettingsButton($"Pattern{i}SpaceEnabled", 80, "SPACES", SaveOn_InvertBoolValue_MouseDown);
+				spacesButton.Margin = new Thickness(5, 0, 0, 0);
 				// Line name and pattern buttons.
 				var lineRow = LineRow($"PatternLine{i}Border", 300, HorizontalAlignment.Left, new UIElement[]
 				{
-					new Border { Width = 150, Child = Label($"LINE {i} PATTERN") }, b, l
+					new Border { Width = 150, Child = Label($"LINE {i} PATTERN") }, textButton, spacesButton
 				});
 				PatternRows.Children.Insert(PatternRows.Children.IndexOf(MediaPlaybackLimited), lineRow);
 			}

@@ -85,18 +85,18 @@ namespace ClockWPF
             MainWindowDockPanel.IsHitTestVisible =
                 mediaWindow.IsHitTestVisible = buttonsWindow.IsHitTestVisible = false;
             // Position comes from the window rectangle; size comes from the client rectangle.
-            NativeMethods.GetClientRect(PreviewWndHandle, out System.Drawing.Rectangle Bounds);
-            NativeMethods.GetWindowRect(PreviewWndHandle, out System.Drawing.Rectangle Finder);
-            Top = Finder.Top;
-            Left = Finder.Left;
-            Width = Bounds.Width;
-            Height = Bounds.Height;
+            NativeMethods.GetClientRect(PreviewWndHandle, out System.Drawing.Rectangle clientRect);
+            NativeMethods.GetWindowRect(PreviewWndHandle, out System.Drawing.Rectangle windowRect);
+            Top = windowRect.Top;
+            Left = windowRect.Left;
+            Width = clientRect.Width;
+            Height = clientRect.Height;
             var sourceParams = new HwndSourceParameters("sourceParams")
             {
                 PositionX = 0,
                 PositionY = 0,
-                Height = Bounds.Height,
-                Width = Bounds.Width,
+                Height = clientRect.Height,
+                Width = clientRect.Width,
                 ParentWindow = PreviewWndHandle,
                 WindowStyle = 1375731712
             };
@@ -368,14 +368,14 @@ namespace ClockWPF
             // Clicking a detail snaps that channel to a preset. Alpha becomes 5 for the pattern
             // group and 255 for the others. R, G and B become 0 for the background group and 120
             // for the others.
-            var maxA = (byte)(colorGroup == "ColorGroupPattern" ? 5 : 255);
-            var maxRGB = (byte)(colorGroup == "ColorGroupBackground" ? 0 : 120);
+            var presetA = (byte)(colorGroup == "ColorGroupPattern" ? 5 : 255);
+            var presetRGB = (byte)(colorGroup == "ColorGroupBackground" ? 0 : 120);
             switch (name[name.Length - 1])
             {
-                case 'A': color.A = maxA; break;
-                case 'R': color.R = maxRGB; break;
-                case 'G': color.G = maxRGB; break;
-                case 'B': color.B = maxRGB; break;
+                case 'A': color.A = presetA; break;
+                case 'R': color.R = presetRGB; break;
+                case 'G': color.G = presetRGB; break;
+                case 'B': color.B = presetRGB; break;
             }
             Settings[colorGroup] = new SolidColorBrush(color);
             SaveValues();
@@ -549,8 +549,8 @@ namespace ClockWPF
 
         private bool PointerMoved()
         {
-            var a = System.Windows.Forms.Cursor.Position;
-            var point = new Point(a.X, a.Y);
+            var position = System.Windows.Forms.Cursor.Position;
+            var point = new Point(position.X, position.Y);
             if (!_oldPointerPosition.HasValue) { _oldPointerPosition = point; return false; }
             double DeltaX = point.X - _oldPointerPosition.Value.X;
             double DeltaY = point.Y - _oldPointerPosition.Value.Y;
@@ -605,9 +605,9 @@ namespace ClockWPF
 
         private bool FontWithPattern(string lineField)
         {
-            string line = ShownFont(FindFirstDigit(lineField));
+            string font = ShownFont(FindFirstDigit(lineField));
             // A pattern font either starts with "GarvaTo" or ends with "pattern" in any case.
-            return line.StartsWith("GarvaTo") || line.ToLower().EndsWith("pattern");
+            return font.StartsWith("GarvaTo") || font.ToLower().EndsWith("pattern");
         }
 
         private int SelectedAlarm =>

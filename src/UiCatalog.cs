@@ -262,9 +262,9 @@ namespace ClockWPF
 		}
 
 		// The values a place of a line can show.
-		private static readonly (string Name, string Purpose, string Hide)[] Values =
+		private static readonly (string Name, string Purpose, string Puts)[] Values =
 		{
-			// The hide column says what the value puts in a place; null empties it.
+			// The Puts column says what the value puts in a place; null empties it.
 			("EMPTY",  "Empty",        null),
 			("SPACE",  "Space",        "a space"),
 			("YEAR",   "Year",         "the year"),
@@ -363,19 +363,19 @@ namespace ClockWPF
 				// The bare purpose is the label when it equals the name in upper case: "Year" for
 				// YEAR. Otherwise the name is shown too: "WDAY • Week day", "AMPM • AM/PM".
 				string label = value.Purpose.ToUpperInvariant() == value.Name ? value.Purpose : value.Name + " • " + value.Purpose;
-				// Only EMPTY has a null Hide column, so it alone gets the "empties" text and skips
+				// Only EMPTY has a null Puts column, so it alone gets the "empties" text and skips
 				// the single-use and format sentences.
 				d[Clock + value.Name] = Choose(label,
-					value.Hide == null
+					value.Puts == null
 						? "Empties the selected place, so it shows nothing and takes no space."
-						: "Puts " + value.Hide + " in the selected place."
+						: "Puts " + value.Puts + " in the selected place."
 							+ (MainWindow.SingleUseButtons.Contains(value.Name) ? " Another place that showed it before is emptied." : "")
 							+ (uses > 1 ? " If the place already shows it, a click switches to the next format." : ""));
 				// The group key uses the value name, such as "OptionHOUR". The format keys below
 				// add the format's suffix, such as "OptionHOUR3", so the two sets don't collide as
 				// long as no format name equals a value name.
 				d["MainWindow.Option" + value.Name] = Group(value.Purpose + " formats",
-					value.Hide == null ? "Formats for an empty place." : "Formats for " + value.Hide + " in the selected place.");
+					value.Puts == null ? "Formats for an empty place." : "Formats for " + value.Puts + " in the selected place.");
 			}
 
 			// TimerFormats adds nine entries, A1TIMER1 to A3TIMER3, after the fixed formats.

@@ -153,7 +153,7 @@ namespace ClockWPF
 			var shown = element as FrameworkElement;
 			// In the visual tree, a popup's child leads to a separate root that ends the walk. Its
 			// logical parent, the popup, keeps the walk inside the window.
-			if (shown?.Parent is System.Windows.Controls.Primitives.Popup list) return list;
+			if (shown?.Parent is System.Windows.Controls.Primitives.Popup popup) return popup;
 			// VisualTreeHelper only takes visuals, so content elements such as links and runs go
 			// up the logical tree.
 			return element is Visual ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);

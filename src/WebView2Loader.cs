@@ -33,13 +33,13 @@ namespace ClockWPF
 			// The folder includes the WebView2 assembly version, so loaders for different versions
 			// never overwrite each other.
 			string loader = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Application.CompanyName, Application.ProductName, "WebView2Loader", typeof(CoreWebView2Environment).Assembly.GetName().Version.ToString(), architecture);
-			string file_name = Path.Combine(loader, "WebView2Loader.dll");
+			string fileName = Path.Combine(loader, "WebView2Loader.dll");
 			// The whole file is compared. A changed copy is rewritten, and an identical one is
 			// left alone.
-			if (!File.Exists(file_name) || !File.ReadAllBytes(file_name).SequenceEqual(file))
+			if (!File.Exists(fileName) || !File.ReadAllBytes(fileName).SequenceEqual(file))
 			{
 				Directory.CreateDirectory(loader);
-				File.WriteAllBytes(file_name, file);
+				File.WriteAllBytes(fileName, file);
 			}
 			CoreWebView2Environment.SetLoaderDllFolderPath(loader);
 			isSet = true;
