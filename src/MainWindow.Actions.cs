@@ -93,7 +93,7 @@ namespace ClockWPF
         {
             // The timer type is 1 unless Alarm3TimerOn is false, and the delay comes from
             // SnoozeTime.
-            SetAlarmAfter(3, Settings.Alarm3TimerOn != false ? 1 : 0, SnoozeTime());
+            SetAlarmAfter(3, Settings.Alarm3TimerOn ? 1 : 0, SnoozeTime());
             alarm3Snooze = true;
         }
 
@@ -508,11 +508,10 @@ namespace ClockWPF
             var playUrl = (string)Settings[AlarmChange("Alarm1File", alarm)];
             bool url = ClockMedia.IsWebAddress(playUrl);
             var file = url ? playUrl : FullPathOrNull(playUrl);
-            int i;
             // A web address counts as reachable when InternetGetConnectedState reports a
             // connection. A file must resolve, have a media extension and exist. Otherwise the
             // built-in first sound plays instead.
-            bool connection = url ? NativeMethods.InternetGetConnectedState(out i, 0) : file != null && HasExtension(file, ClockMedia.Extensions) && File.Exists(file);
+            bool connection = url ? NativeMethods.InternetGetConnectedState(out _, 0) : file != null && HasExtension(file, ClockMedia.Extensions) && File.Exists(file);
             if (!connection || !ClockMedia.RuntimeIsInstalled()) // will play audio
             {
                 Media_SoundPlayer_PlayAudio(alarm, 1);
@@ -701,12 +700,11 @@ namespace ClockWPF
 
         private Brush Background_Media_Open(string source)
         {
-            int i;
             // No background window is made in preview mode, without the runtime, or for a web
             // address while offline. backgroundSource stays null, so a later reload or network
             // change can try again.
             if (programMode == ProgramMode.Preview || !ClockMedia.RuntimeIsInstalled() ||
-                (ClockMedia.IsWebAddress(source) && !NativeMethods.InternetGetConnectedState(out i, 0)))
+                (ClockMedia.IsWebAddress(source) && !NativeMethods.InternetGetConnectedState(out _, 0)))
             {
                 return ColorTransparent0;
             }
@@ -747,7 +745,7 @@ namespace ClockWPF
             // and the failed source would be lost.
             backgroundFailedSource = backgroundSource;
             Background_Media_Close();
-            MainBackgroundImage.Background = (Brush)ColorTransparent0;
+            MainBackgroundImage.Background = ColorTransparent0;
         }
 
         private void Background_Media_NetworkChanged(object sender, EventArgs e)

@@ -68,7 +68,7 @@ namespace ClockWPF
 					}
 				}, name + "Sample");
 				sampleBorder.MouseDown += FontLineSample_MouseDown;
-				var rowBorder = LineRow(name + "SampleBorder", 480, HorizontalAlignment.Right,
+				var rowBorder = LineRow(name + "SampleBorder", PanelWidth, HorizontalAlignment.Right,
 					SettingsButton(name, 140, $"LINE {i} FONT", SaveOn_Margin_or_Font_Settings_LineButton_MouseDown),
 					sampleBorder);
 				rowBorder.Background = (Brush)FindResource("Color_GrayDark2");

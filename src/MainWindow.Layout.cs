@@ -11,9 +11,6 @@ using System.Windows.Shell;
 
 namespace ClockWPF
 {
-    /// <summary>
-    /// Interaction logic for MainWindow.xaml
-    /// </summary>
     public partial class MainWindow : Window
     {
         private void FontsCB_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -101,8 +98,8 @@ namespace ClockWPF
                 HorizontalAlignment = alignment,
                 Child        = row
             }, name);
-            border.MouseEnter += new MouseEventHandler(LineButton_MouseEnter);
-            border.MouseLeave += new MouseEventHandler(LineButton_MouseLeave);
+            border.MouseEnter += LineButton_MouseEnter;
+            border.MouseLeave += LineButton_MouseLeave;
             return border;
         }
 

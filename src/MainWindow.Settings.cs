@@ -268,8 +268,7 @@ namespace ClockWPF
 		internal static string GetSettingsPath(string file)
 		{
 			var path = Path.GetFullPath(file); // Normalizes slashes typed in the address box.
-			var relative = RelativeInside(path, AppDirectory);
-			return relative ?? path;
+			return RelativeInside(path, AppDirectory) ?? path;
 		}
 
 		// Field value is saved relative to the clock install folder; a web address is saved as typed.
@@ -578,7 +577,7 @@ namespace ClockWPF
 			// version.
 			if (data?.Name != "Data" || version != 4)
 			{
-				throw new InvalidDataException($"Settings version mismatch! Required version: {4}, {Path.GetFileName(path)} file settings version: {version}.");
+				throw new InvalidDataException($"Settings version mismatch! Required version: 4, {Path.GetFileName(path)} file settings version: {version}.");
 			}
 			var items = data.Element("Items")?.Element("AppSettings");
 			if (items == null)

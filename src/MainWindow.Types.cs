@@ -3,9 +3,6 @@ using System.Windows;
 
 namespace ClockWPF
 {
-	/// <summary>
-	/// Interaction logic for MainWindow.xaml
-	/// </summary>
 	public partial class MainWindow : Window
 	{
 		enum ProgramMode

@@ -17,10 +17,9 @@ namespace ClockWPF
 				true, null, null) { XmlFile = new FileInfo(own), Version = 4, Items = { new AppSettings() } };
 			try
 			{
-				string fullPath = AppDomain.CurrentDomain.BaseDirectory;
 				// An empty folder becomes "docs". Path.Combine keeps a relative folder under the
 				// program's folder and uses an absolute one as it is.
-				Write(Read(new MainWindow(false)), Path.Combine(fullPath, string.IsNullOrWhiteSpace(folder) ? "docs" : folder));
+				Write(Read(new MainWindow(false)), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, string.IsNullOrWhiteSpace(folder) ? "docs" : folder));
 			}
 			finally { if (File.Exists(own)) File.Delete(own); }
 		}
